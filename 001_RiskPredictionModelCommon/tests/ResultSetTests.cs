@@ -34,5 +34,19 @@ namespace RiskPredictionModel.Common.Tests
             Assert.Equal(0, nine.TenYearAbsoluteRisk);
             Assert.Equal(0, nine.TenYearCumlitiveRisk);
         }
+
+        [Fact]
+        public void SummariesPickTheirRowInAgeOrder()
+        {
+            var set = WithRows(12);
+            set.ResultItems.Reverse();
+
+            Assert.Equal(0.05, set.FiveYearAbsoluteRisk);
+            Assert.Equal(0.5, set.FiveYearCumlitiveRisk);
+            Assert.Equal(0.10, set.TenYearAbsoluteRisk);
+            Assert.Equal(1.0, set.TenYearCumlitiveRisk);
+            Assert.Equal(0.12, set.LifetimeAbsoluteRisk);
+            Assert.Equal(1.2, set.LifetimeCumlitiveRisk);
+        }
     }
 }

@@ -1,7 +1,12 @@
 using RiskPredictionModel.Common.Models;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Data.SQLite;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
+using System.Xml.Serialization;
 
 namespace RiskPredictionModel.Common.Data
 {
@@ -9,6 +14,56 @@ namespace RiskPredictionModel.Common.Data
 	{
 
 		private readonly Repository _repo = new Repository();
+
+		/// <summary>
+		/// Creates the database of the "RiskPredictionModel" connection string when its file does
+		/// not exist yet: the tables from Schema.sql, the rows of Seed.xml, then the missing-data
+		/// lookup and rows.
+		/// </summary>
+		public void CreateDatabaseIfMissing()
+		{
+			var connectionString = ConfigurationManager.ConnectionStrings["RiskPredictionModel"].ConnectionString;
+
+			if (File.Exists(new SQLiteConnectionStringBuilder(connectionString).DataSource))
+			{
+				return;
+			}
+
+			var assembly = typeof(DataService).Assembly;
+
+			using (var connection = new SQLiteConnection(connectionString))
+			using (var schema = new StreamReader(assembly.GetManifestResourceStream("RiskPredictionModel.Common.Data.Schema.sql")))
+			using (var command = new SQLiteCommand(schema.ReadToEnd(), connection))
+			{
+				connection.Open();
+				command.ExecuteNonQuery();
+			}
+
+			var seed = XDocument.Load(assembly.GetManifestResourceStream("RiskPredictionModel.Common.Data.Seed.xml"));
+
+			foreach (var beta in ReadSeedRows<BetaVariables>(seed))
+			{
+				_repo.InsertOrUpdateBeta(beta);
+			}
+
+			foreach (var riskRate in ReadSeedRows<RiskRate>(seed))
+			{
+				_repo.InsertRiskRate(riskRate);
+			}
+
+			foreach (var dataSetItem in ReadSeedRows<DataSetItem>(seed))
+			{
+				_repo.InsertDataSetItem(dataSetItem);
+			}
+
+			RefreshMissingDataLookup();
+			RefreshMissingData();
+		}
+
+		private static T[] ReadSeedRows<T>(XDocument seed)
+		{
+			return (T[])new XmlSerializer(typeof(T[])).Deserialize(seed.Root.Element("ArrayOf" + typeof(T).Name).CreateReader());
+		}
 
 		/// <summary>
 		/// Update the database to reflect different combinations of missing data

@@ -84,7 +84,7 @@ namespace RiskPredictionModel.Common.Models
 				try
 				{
 					return ResultItems
-						.OrderByDescending(x => x.Age)
+						.OrderBy(x => x.Age)
 						.Skip(9)
 						.First().AgeCumlitiveRisk;
 				}
