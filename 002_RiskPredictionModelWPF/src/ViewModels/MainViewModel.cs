@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using RiskPredictionModel.Common;
-using RiskPredictionModel.Common.Calculator;
 using RiskPredictionModel.Common.Models;
 using RiskPredictionModel.WPF.Helpers;
 using System;

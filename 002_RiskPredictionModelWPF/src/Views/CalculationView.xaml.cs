@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+
+namespace RiskPredictionModel.WPF.Views
+{
+    /// <summary>
+    /// Interaction logic for CalculationView.xaml
+    /// </summary>
+    public partial class CalculationView : UserControl
+    {
+        /// <summary>
+        /// Its named controls bind by convention to same-named view-model members, so renames
+        /// must match.
+        /// </summary>
+        public CalculationView()
+        {
+            InitializeComponent();
+        }
+    }
+}
