@@ -38,7 +38,6 @@ namespace RiskPredictionModel.WPF
             var batch = new CompositionBatch();
             batch.AddExportedValue<IWindowManager>(new WindowManager());
             batch.AddExportedValue<IEventAggregator>(new EventAggregator());
-            batch.AddExportedValue(_container);
             _container.Compose(batch);
         }
 
