@@ -1,4 +1,4 @@
 using Xunit;
 
-// The repository's context is static, so tests that reach the database must not run in parallel.
+// The tests share one database file, so tests that reach it must not run in parallel.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]

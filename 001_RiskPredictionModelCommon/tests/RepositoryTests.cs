@@ -24,5 +24,35 @@ namespace RiskPredictionModel.Common.Tests
                 Assert.Null(repo.GetBetaBySet("Nothing"));
             }
         }
+
+        [Fact]
+        public void InsertOrUpdateBetaReplacesTheSetOfThatName()
+        {
+            using (var repo = new Repository())
+            {
+                repo.InsertOrUpdateBeta(new BetaVariables { BetaSetName = "Replaced", Intercept = -9 });
+                repo.InsertOrUpdateBeta(new BetaVariables { BetaSetName = "Replaced", Intercept = -8 });
+            }
+
+            using (var repo = new Repository())
+            {
+                Assert.Single(repo.GetBetaSetNames(), "Replaced");
+                Assert.Equal(-8, repo.GetBetaBySet("Replaced").Intercept);
+            }
+        }
+
+        [Fact]
+        public void EachInstanceKeepsItsOwnContext()
+        {
+            var first = new Repository();
+
+            using (var second = new Repository())
+            {
+                Assert.NotNull(second.GetBetaBySet("Default"));
+            }
+
+            Assert.NotNull(first.GetBetaBySet("Default"));
+            first.Dispose();
+        }
     }
 }

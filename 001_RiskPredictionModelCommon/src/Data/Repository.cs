@@ -10,10 +10,9 @@ namespace RiskPredictionModel.Common.Data
 	public class Repository : IDisposable
 	{
 		/// <summary>
-		/// The context is static. Constructing any Repository replaces the context for all
-		/// instances, and disposing one disposes it for all.
+		/// Each Repository owns its context, and disposing one leaves the others untouched.
 		/// </summary>
-		private static RiskPredictionModelContext _riskContext;
+		private RiskPredictionModelContext _riskContext;
 
 		public Repository()
 		{
@@ -40,7 +39,16 @@ namespace RiskPredictionModel.Common.Data
 
 		public void InsertOrUpdateBeta(BetaVariables beta)
 		{
-			_riskContext.Betas.Add(beta);
+			var existing = GetBetaBySet(beta.BetaSetName);
+			if (existing == null)
+			{
+				_riskContext.Betas.Add(beta);
+			}
+			else
+			{
+				beta.Key = existing.Key;
+				_riskContext.Entry(existing).CurrentValues.SetValues(beta);
+			}
 			_riskContext.SaveChanges();
 		}
 		#endregion
@@ -142,8 +150,7 @@ namespace RiskPredictionModel.Common.Data
 			if (disposing)
 			{
 				_riskContext.Dispose();
-				// Setting the context to null makes any later call on a Repository fail until a
-				// new instance is created.
+				// Setting the context to null makes any later call on this Repository fail.
 				_riskContext = null;
 			}
 		}
