@@ -46,8 +46,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             events.PublishOnUIThread("Calculating");
 
             // Each calculation is caught separately so a failure in one still lets the other
-            // result set be built; a failed one leaves its field null, and every getter that reads
-            // it then throws.
+            // result set be built; a failed one leaves an empty set, which shows "N/A" and no rows.
             try
             {
                 // The average curve is computed from age alone, all other risk factors left unset,
@@ -61,6 +60,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             {
                 _log.Warn("Average Calculation");
                 _log.Error(e);
+                _averageResultSet = new ResultSet();
             }
 
             try
@@ -71,6 +71,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             {
                 _log.Warn("Variable Calculation");
                 _log.Error(e);
+                _resultSet = new ResultSet();
             }
 
             events.PublishOnUIThread("Calculated");
@@ -231,9 +232,8 @@ namespace RiskPredictionModel.WPF.ViewModels
 
                 foreach (var risk in risks)
                 {
-                    // First throws if the average set lacks an age that the calculated set has, so
-                    // the two sets must share every age.
-                    risk.AverageRisk = _averageResultSet.ResultItems.First(x => x.Age == risk.Age).ImputedRisk;
+                    // An age that the average set lacks, as when its calculation failed, gives 0.
+                    risk.AverageRisk = _averageResultSet.ResultItems.FirstOrDefault(x => x.Age == risk.Age)?.ImputedRisk ?? 0;
                 }
 
                 return risks;

@@ -127,8 +127,8 @@ namespace RiskPredictionModel.WPF.ViewModels {
         // Empty, null or unparseable text leaves the value at 0, and 0 is what is then saved. The
         // box then redisplays "0" after the notification.
         _menarche0 = 0.0;
-        // TryParse without a culture argument reads the text using the current culture.
-        double.TryParse(value, out _menarche0);
+        // The text is read with the invariant culture, as the getter writes it.
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _menarche0);
         // Raising the notification after the parse makes the bound box show the parsed number
         // rather than the raw typed text.
         NotifyOfPropertyChange(() => Menarche0);
@@ -141,7 +141,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _menarche1.ToString(CultureInfo.InvariantCulture); }
       set {
         _menarche1 = 0.0;
-        double.TryParse(value, out _menarche1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _menarche1);
         NotifyOfPropertyChange(() => Menarche1);
       }
     }
@@ -152,7 +152,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _menarche2.ToString(CultureInfo.InvariantCulture); }
       set {
         _menarche2 = 0.0;
-        double.TryParse(value, out _menarche2);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _menarche2);
         NotifyOfPropertyChange(() => Menarche2);
       }
     }
@@ -163,7 +163,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _menarche3.ToString(CultureInfo.InvariantCulture); }
       set {
         _menarche3 = 0.0;
-        double.TryParse(value, out _menarche3);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _menarche3);
         NotifyOfPropertyChange(() => Menarche3);
       }
     }
@@ -174,7 +174,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _menarche4.ToString(CultureInfo.InvariantCulture); }
       set {
         _menarche4 = 0.0;
-        double.TryParse(value, out _menarche4);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _menarche4);
         NotifyOfPropertyChange(() => Menarche4);
       }
     }
@@ -185,7 +185,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _menarche5.ToString(CultureInfo.InvariantCulture); }
       set {
         _menarche5 = 0.0;
-        double.TryParse(value, out _menarche5);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _menarche5);
         NotifyOfPropertyChange(() => Menarche5);
       }
     }
@@ -196,7 +196,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _menarche6.ToString(CultureInfo.InvariantCulture); }
       set {
         _menarche6 = 0.0;
-        double.TryParse(value, out _menarche6);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _menarche6);
         NotifyOfPropertyChange(() => Menarche6);
       }
     }
@@ -208,7 +208,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _bmi0.ToString(CultureInfo.InvariantCulture); }
       set {
         _bmi0 = 0.0;
-        double.TryParse(value, out _bmi0);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _bmi0);
         NotifyOfPropertyChange(() => Bmi0);
       }
     }
@@ -219,7 +219,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _bmi1.ToString(CultureInfo.InvariantCulture); }
       set {
         _bmi1 = 0.0;
-        double.TryParse(value, out _bmi1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _bmi1);
         NotifyOfPropertyChange(() => Bmi1);
       }
     }
@@ -230,7 +230,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _bmi2.ToString(CultureInfo.InvariantCulture); }
       set {
         _bmi2 = 0.0;
-        double.TryParse(value, out _bmi2);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _bmi2);
         NotifyOfPropertyChange(() => Bmi2);
       }
     }
@@ -241,7 +241,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _bmi3.ToString(CultureInfo.InvariantCulture); }
       set {
         _bmi3 = 0.0;
-        double.TryParse(value, out _bmi3);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _bmi3);
         NotifyOfPropertyChange(() => Bmi3);
       }
     }
@@ -252,7 +252,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _bbd0.ToString(CultureInfo.InvariantCulture); }
       set {
         _bbd0 = 0.0;
-        double.TryParse(value, out _bbd0);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _bbd0);
         NotifyOfPropertyChange(() => Bbd0);
       }
     }
@@ -263,7 +263,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _bbd1.ToString(CultureInfo.InvariantCulture); }
       set {
         _bbd1 = 0.0;
-        double.TryParse(value, out _bbd1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _bbd1);
         NotifyOfPropertyChange(() => Bbd1);
       }
     }
@@ -274,7 +274,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _fhbc0.ToString(CultureInfo.InvariantCulture); }
       set {
         _fhbc0 = 0.0;
-        double.TryParse(value, out _fhbc0);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _fhbc0);
         NotifyOfPropertyChange(() => Fhbc0);
       }
     }
@@ -285,7 +285,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _fhbc1.ToString(CultureInfo.InvariantCulture); }
       set {
         _fhbc1 = 0.0;
-        double.TryParse(value, out _fhbc1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _fhbc1);
         NotifyOfPropertyChange(() => Fhbc1);
       }
     }
@@ -296,7 +296,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _alcohol0.ToString(CultureInfo.InvariantCulture); }
       set {
         _alcohol0 = 0.0;
-        double.TryParse(value, out _alcohol0);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _alcohol0);
         NotifyOfPropertyChange(() => Alcohol0);
       }
     }
@@ -307,7 +307,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _alcohol1.ToString(CultureInfo.InvariantCulture); }
       set {
         _alcohol1 = 0.0;
-        double.TryParse(value, out _alcohol1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _alcohol1);
         NotifyOfPropertyChange(() => Alcohol1);
       }
     }
@@ -318,7 +318,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birth0.ToString(CultureInfo.InvariantCulture); }
       set {
         _birth0 = 0.0;
-        double.TryParse(value, out _birth0);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birth0);
         NotifyOfPropertyChange(() => Birth0);
       }
     }
@@ -329,7 +329,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birth1.ToString(CultureInfo.InvariantCulture); }
       set {
         _birth1 = 0.0;
-        double.TryParse(value, out _birth1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birth1);
         NotifyOfPropertyChange(() => Birth1);
       }
     }
@@ -340,7 +340,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum0.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum0 = 0.0;
-        double.TryParse(value, out _birthNum0);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum0);
         NotifyOfPropertyChange(() => BirthNum0);
       }
     }
@@ -351,7 +351,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum1.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum1 = 0.0;
-        double.TryParse(value, out _birthNum1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum1);
         NotifyOfPropertyChange(() => BirthNum1);
       }
     }
@@ -362,7 +362,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum2.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum2 = 0.0;
-        double.TryParse(value, out _birthNum2);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum2);
         NotifyOfPropertyChange(() => BirthNum2);
       }
     }
@@ -373,7 +373,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum3.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum3 = 0.0;
-        double.TryParse(value, out _birthNum3);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum3);
         NotifyOfPropertyChange(() => BirthNum3);
       }
     }
@@ -384,7 +384,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum4.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum4 = 0.0;
-        double.TryParse(value, out _birthNum4);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum4);
         NotifyOfPropertyChange(() => BirthNum4);
       }
     }
@@ -395,7 +395,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum5.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum5 = 0.0;
-        double.TryParse(value, out _birthNum5);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum5);
         NotifyOfPropertyChange(() => BirthNum5);
       }
     }
@@ -406,7 +406,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum6.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum6 = 0.0;
-        double.TryParse(value, out _birthNum6);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum6);
         NotifyOfPropertyChange(() => BirthNum6);
       }
     }
@@ -417,7 +417,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum7.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum7 = 0.0;
-        double.TryParse(value, out _birthNum7);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum7);
         NotifyOfPropertyChange(() => BirthNum7);
       }
     }
@@ -428,7 +428,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum8.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum8 = 0.0;
-        double.TryParse(value, out _birthNum8);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum8);
         NotifyOfPropertyChange(() => BirthNum8);
       }
     }
@@ -439,7 +439,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum9.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum9 = 0.0;
-        double.TryParse(value, out _birthNum9);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum9);
         NotifyOfPropertyChange(() => BirthNum9);
       }
     }
@@ -450,7 +450,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum10.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum10 = 0.0;
-        double.TryParse(value, out _birthNum10);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum10);
         NotifyOfPropertyChange(() => BirthNum10);
       }
     }
@@ -461,7 +461,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum11.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum11 = 0.0;
-        double.TryParse(value, out _birthNum11);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum11);
         NotifyOfPropertyChange(() => BirthNum11);
       }
     }
@@ -472,7 +472,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum12.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum12 = 0.0;
-        double.TryParse(value, out _birthNum12);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum12);
         NotifyOfPropertyChange(() => BirthNum12);
       }
     }
@@ -483,7 +483,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum13.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum13 = 0.0;
-        double.TryParse(value, out _birthNum13);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum13);
         NotifyOfPropertyChange(() => BirthNum13);
       }
     }
@@ -494,7 +494,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _birthNum14.ToString(CultureInfo.InvariantCulture); }
       set {
         _birthNum14 = 0.0;
-        double.TryParse(value, out _birthNum14);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _birthNum14);
         NotifyOfPropertyChange(() => BirthNum14);
       }
     }
@@ -505,7 +505,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed0.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed0 = 0.0;
-        double.TryParse(value, out _breastfeed0);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed0);
         NotifyOfPropertyChange(() => Breastfeed0);
       }
     }
@@ -516,7 +516,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed1.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed1 = 0.0;
-        double.TryParse(value, out _breastfeed1);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed1);
         NotifyOfPropertyChange(() => Breastfeed1);
       }
     }
@@ -527,7 +527,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed2.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed2 = 0.0;
-        double.TryParse(value, out _breastfeed2);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed2);
         NotifyOfPropertyChange(() => Breastfeed2);
       }
     }
@@ -538,7 +538,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed3.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed3 = 0.0;
-        double.TryParse(value, out _breastfeed3);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed3);
         NotifyOfPropertyChange(() => Breastfeed3);
       }
     }
@@ -549,7 +549,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed4.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed4 = 0.0;
-        double.TryParse(value, out _breastfeed4);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed4);
         NotifyOfPropertyChange(() => Breastfeed4);
       }
     }
@@ -560,7 +560,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed5.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed5 = 0.0;
-        double.TryParse(value, out _breastfeed5);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed5);
         NotifyOfPropertyChange(() => Breastfeed5);
       }
     }
@@ -571,7 +571,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed6.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed6 = 0.0;
-        double.TryParse(value, out _breastfeed6);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed6);
         NotifyOfPropertyChange(() => Breastfeed6);
       }
     }
@@ -582,7 +582,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed7.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed7 = 0.0;
-        double.TryParse(value, out _breastfeed7);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed7);
         NotifyOfPropertyChange(() => Breastfeed7);
       }
     }
@@ -593,7 +593,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed8.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed8 = 0.0;
-        double.TryParse(value, out _breastfeed8);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed8);
         NotifyOfPropertyChange(() => Breastfeed8);
       }
     }
@@ -604,7 +604,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed9.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed9 = 0.0;
-        double.TryParse(value, out _breastfeed9);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed9);
         NotifyOfPropertyChange(() => Breastfeed9);
       }
     }
@@ -615,7 +615,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed10.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed10 = 0.0;
-        double.TryParse(value, out _breastfeed10);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed10);
         NotifyOfPropertyChange(() => Breastfeed10);
       }
     }
@@ -626,7 +626,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed11.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed11 = 0.0;
-        double.TryParse(value, out _breastfeed11);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed11);
         NotifyOfPropertyChange(() => Breastfeed11);
       }
     }
@@ -637,7 +637,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed12.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed12 = 0.0;
-        double.TryParse(value, out _breastfeed12);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed12);
         NotifyOfPropertyChange(() => Breastfeed12);
       }
     }
@@ -648,7 +648,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed13.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed13 = 0.0;
-        double.TryParse(value, out _breastfeed13);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed13);
         NotifyOfPropertyChange(() => Breastfeed13);
       }
     }
@@ -659,7 +659,7 @@ namespace RiskPredictionModel.WPF.ViewModels {
       get { return _breastfeed14.ToString(CultureInfo.InvariantCulture); }
       set {
         _breastfeed14 = 0.0;
-        double.TryParse(value, out _breastfeed14);
+        double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _breastfeed14);
         NotifyOfPropertyChange(() => Breastfeed14);
       }
     }

@@ -699,10 +699,9 @@ namespace RiskPredictionModel.WPF.ViewModels
             NotifyOfPropertyChange(() => CanRunCalculation);
             Task.Run(() =>
             {
-                // A height of 0 is left alone, which keeps the Bmi property from dividing by zero
-                // into a nonsense value. Any other height under 120 is raised to 120, so 100 cm
-                // becomes 120 cm and the textbox is updated to match.
-                if (_height.HasValue && _height.Value != 0 && _height < 120)
+                // Any height under 120, 0 included, is raised to 120, so 100 cm becomes 120 cm and
+                // the textbox is updated to match, and BMI never divides by zero.
+                if (_height.HasValue && _height < 120)
                 {
                     _height = 120;
                     _heightString = _height.ToString();

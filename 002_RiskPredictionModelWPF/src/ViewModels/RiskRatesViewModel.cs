@@ -210,7 +210,7 @@ namespace RiskPredictionModel.WPF.ViewModels
                 // something that is not a number stores 0. The same rule applies to every rate
                 // setter below.
                 _h1A20 = 0;
-                double.TryParse(value, out _h1A20);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A20);
                 // Raising the change notification lets the view show the value as it was actually
                 // stored, for example 0 after invalid input.
                 NotifyOfPropertyChange(() => H1A20);
@@ -223,7 +223,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A25 = 0;
-                double.TryParse(value, out _h1A25);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A25);
                 NotifyOfPropertyChange(() => H1A25);
             }
         }
@@ -234,7 +234,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A30 = 0;
-                double.TryParse(value, out _h1A30);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A30);
                 NotifyOfPropertyChange(() => H1A30);
             }
         }
@@ -245,7 +245,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A35 = 0;
-                double.TryParse(value, out _h1A35);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A35);
                 NotifyOfPropertyChange(() => H1A35);
             }
         }
@@ -256,7 +256,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A40 = 0;
-                double.TryParse(value, out _h1A40);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A40);
                 NotifyOfPropertyChange(() => H1A40);
             }
         }
@@ -267,7 +267,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A45 = 0;
-                double.TryParse(value, out _h1A45);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A45);
                 NotifyOfPropertyChange(() => H1A45);
             }
         }
@@ -278,7 +278,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A50 = 0;
-                double.TryParse(value, out _h1A50);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A50);
                 NotifyOfPropertyChange(() => H1A50);
             }
         }
@@ -289,7 +289,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A55 = 0;
-                double.TryParse(value, out _h1A55);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A55);
                 NotifyOfPropertyChange(() => H1A55);
             }
         }
@@ -300,7 +300,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A60 = 0;
-                double.TryParse(value, out _h1A60);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A60);
                 NotifyOfPropertyChange(() => H1A60);
             }
         }
@@ -311,7 +311,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A65 = 0;
-                double.TryParse(value, out _h1A65);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A65);
                 NotifyOfPropertyChange(() => H1A65);
             }
         }
@@ -322,7 +322,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A70 = 0;
-                double.TryParse(value, out _h1A70);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A70);
                 NotifyOfPropertyChange(() => H1A70);
             }
         }
@@ -333,7 +333,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h1A75 = 0;
-                double.TryParse(value, out _h1A75);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h1A75);
                 NotifyOfPropertyChange(() => H1A75);
             }
         }
@@ -344,7 +344,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A20 = 0;
-                double.TryParse(value, out _h2A20);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A20);
                 NotifyOfPropertyChange(() => H2A20);
             }
         }
@@ -355,7 +355,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A25 = 0;
-                double.TryParse(value, out _h2A25);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A25);
                 NotifyOfPropertyChange(() => H2A25);
             }
         }
@@ -366,7 +366,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A30 = 0;
-                double.TryParse(value, out _h2A30);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A30);
                 NotifyOfPropertyChange(() => H2A30);
             }
         }
@@ -377,7 +377,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A35 = 0;
-                double.TryParse(value, out _h2A35);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A35);
                 NotifyOfPropertyChange(() => H2A35);
             }
         }
@@ -388,7 +388,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A40 = 0;
-                double.TryParse(value, out _h2A40);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A40);
                 NotifyOfPropertyChange(() => H2A40);
             }
         }
@@ -399,7 +399,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A45 = 0;
-                double.TryParse(value, out _h2A45);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A45);
                 NotifyOfPropertyChange(() => H2A45);
             }
         }
@@ -410,7 +410,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A50 = 0;
-                double.TryParse(value, out _h2A50);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A50);
                 NotifyOfPropertyChange(() => H2A50);
             }
         }
@@ -421,7 +421,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A55 = 0;
-                double.TryParse(value, out _h2A55);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A55);
                 NotifyOfPropertyChange(() => H2A55);
             }
         }
@@ -432,7 +432,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A60 = 0;
-                double.TryParse(value, out _h2A60);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A60);
                 NotifyOfPropertyChange(() => H2A60);
             }
         }
@@ -443,7 +443,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A65 = 0;
-                double.TryParse(value, out _h2A65);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A65);
                 NotifyOfPropertyChange(() => H2A65);
             }
         }
@@ -454,7 +454,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A70 = 0;
-                double.TryParse(value, out _h2A70);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A70);
                 NotifyOfPropertyChange(() => H2A70);
             }
         }
@@ -465,7 +465,7 @@ namespace RiskPredictionModel.WPF.ViewModels
             set
             {
                 _h2A75 = 0;
-                double.TryParse(value, out _h2A75);
+                double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _h2A75);
                 NotifyOfPropertyChange(() => H2A75);
             }
         }
