@@ -97,7 +97,7 @@ namespace RiskPredictionModel.Common
                                 // ImputedRisk is weighted by Combine, with null counted as 1. It
                                 // is summed and not divided by the row count, unlike the three
                                 // fields averaged below.
-                                missingResultItem.ImputedRisk = missingResultItem.AgeRisk * (missingData.Combine.HasValue ? missingData.Combine.GetValueOrDefault() : 1);
+                                missingResultItem.ImputedRisk = missingResultItem.AgeRisk * (missingData.Combine ?? 1);
                                 result.ResultItems.Add(missingResultItem);
                             }
                             else
@@ -107,7 +107,7 @@ namespace RiskPredictionModel.Common
                                 resultItem.AgeCumlitiveRisk += missingResultItem.AgeCumlitiveRisk;
                                 resultItem.AgeRisk += missingResultItem.AgeRisk;
                                 resultItem.PiValue += missingResultItem.PiValue;
-                                resultItem.ImputedRisk += missingResultItem.AgeRisk * (missingData.Combine.HasValue ? missingData.Combine.GetValueOrDefault() : 1);
+                                resultItem.ImputedRisk += missingResultItem.AgeRisk * (missingData.Combine ?? 1);
                             }
                         }
                     }
@@ -148,13 +148,13 @@ namespace RiskPredictionModel.Common
             // rows are produced.
             var interval = (int)Math.Ceiling(projection) - (int)Math.Floor(variables.Age);
 
-            var riskRatIo = 1.0;
+            var riskRatio = 1.0;
             // In average mode the relative risk stays 1, so the base rates are used unchanged.
             if (!calculateAverage)
             {
                 // exp(lp1) is divided by the h1 rate at the current age band. This makes h1 times
-                // riskRatIo equal exp(lp1) in the starting band.
-                riskRatIo = Math.Exp(calculateAverage ? 1 : GetLp1Value(variables, betaSet)) / GetH1ForCurrentAge((int)Math.Floor(variables.Age));
+                // riskRatio equal exp(lp1) in the starting band.
+                riskRatio = Math.Exp(calculateAverage ? 1 : GetLp1Value(variables, betaSet)) / GetH1ForCurrentAge((int)Math.Floor(variables.Age));
             }
 
             var result = new ResultSet();
@@ -194,11 +194,11 @@ namespace RiskPredictionModel.Common
 
                 // Total hazard for the year: the scaled h1 rate plus the h2 rate. Both come from
                 // the 5-year band of the age during that year.
-                var lambda = GetH1ForCurrentAge((int)Math.Floor(variables.Age + i - 1.0)) * riskRatIo + GetH2ForCurrentAge((int)Math.Floor(variables.Age + i - 1.0));             // lambda             Calculated from h1 (calendar year block) * risk_rat + h2
+                var lambda = GetH1ForCurrentAge((int)Math.Floor(variables.Age + i - 1.0)) * riskRatio + GetH2ForCurrentAge((int)Math.Floor(variables.Age + i - 1.0));             // lambda             Calculated from h1 (calendar year block) * risk_rat + h2
                 // This must run before cumulativeRisk is updated, because exp(-cumulativeRisk) is
                 // the survival up to the start of this year. The share h1*rr/lambda is the part of
                 // the year's hazard that comes from h1.
-                var p = GetH1ForCurrentAge((int)Math.Floor(variables.Age + i - 1.0)) * riskRatIo / lambda * Math.Exp(-cumulativeRisk) * (1.0 - Math.Exp(-lambda * projectedAge));        // p_value            Calculated from risk_rat
+                var p = GetH1ForCurrentAge((int)Math.Floor(variables.Age + i - 1.0)) * riskRatio / lambda * Math.Exp(-cumulativeRisk) * (1.0 - Math.Exp(-lambda * projectedAge));        // p_value            Calculated from risk_rat
                 sum += p;                                                       // cum_risk           cumulative risk of p_value for each row added
                 cumulativeRisk += (lambda * projectedAge);                             // risk_error         cumulative risk of lambda for each row added
                 var resultItem = new RiskResultItem

@@ -101,11 +101,11 @@ namespace RiskPredictionModel.Common.Data
 								{
 									for (var g = 1; g <= 2; g++)
 									{
-										foreach (var i in varNames)
+										foreach (var lookup in varNames)
 										{
 
 											var val = 0;
-											switch (i.Var)
+											switch (lookup.Var)
 											{
 												case "menarche":
 
@@ -144,10 +144,10 @@ namespace RiskPredictionModel.Common.Data
 													break;
 											}
 
-											i.Value = val;
-											i.Type = type;
+											lookup.Value = val;
+											lookup.Type = type;
 
-											_repo.InsertMissingDataLookup(i);
+											_repo.InsertMissingDataLookup(lookup);
 
 										}
 
@@ -187,12 +187,12 @@ namespace RiskPredictionModel.Common.Data
 			var missingData = CombineMissingData(new List<MissingData>(), ids, ids.First(), type);
 
 			// need to remove these combinasions (some probability zero)
-			foreach (var l in missingData.Where(x => (x.BirthI == 0) && (x.BirthNumberI == 0)))
+			foreach (var row in missingData.Where(x => (x.BirthI == 0) && (x.BirthNumberI == 0)))
 			{
 				// When both birth indexes are 0, they describe one consistent state. 100 stands
 				// for a certainty of 100%, so it leaves the product unchanged after the division
 				// below.
-				l.BirthNumberP = 100;
+				row.BirthNumberP = 100;
 			}
 
 

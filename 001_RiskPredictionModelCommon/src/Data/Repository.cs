@@ -97,9 +97,7 @@ namespace RiskPredictionModel.Common.Data
 		/// </summary>
 		public void RemoveMissingData()
 		{
-			var dd = _riskContext.MissingData;
-
-			_riskContext.MissingData.RemoveRange(dd);
+			_riskContext.MissingData.RemoveRange(_riskContext.MissingData);
 			_riskContext.SaveChanges();
 		}
 		#endregion

@@ -146,7 +146,7 @@ namespace RiskPredictionModel.Common.Models
 		/// <summary>
 		/// ever given Birth? 
 		/// </summary>
-		public int? Birth => BirthNumber != null ? ((BirthNumber ?? 0) == 0 ? 0 : 1) : BirthNumber;
+		public int? Birth => BirthNumber != null ? (BirthNumber == 0 ? 0 : 1) : BirthNumber;
 
 		/// <summary>
 		/// Number of births
@@ -162,7 +162,7 @@ namespace RiskPredictionModel.Common.Models
 			{
 				if (BirthNumber.HasValue)
 				{
-					if ((BirthNumber ?? 0) <= 14)
+					if (BirthNumber <= 14)
 					{
 						return BirthNumber;
 					}
@@ -188,7 +188,7 @@ namespace RiskPredictionModel.Common.Models
 		{
 			get
 			{
-				var p = Breastfeed > 300 ? (double?)300 : Breastfeed;
+				var p = Breastfeed > 300 ? 300 : Breastfeed;
 
 				if (p != null)
 				{
@@ -315,7 +315,7 @@ namespace RiskPredictionModel.Common.Models
 					{
 						// Height is converted from cm to m. For example, 60 kg at 160 cm gives 60
 						// / 2.56 = 23.4.
-						val = (Weight ?? 0) / Math.Pow((Height ?? 0) / 100, 2);
+						val = Weight.Value / Math.Pow(Height.Value / 100, 2);
 					}
 				}
 
