@@ -19,7 +19,7 @@ namespace RiskPredictionModel.WPF.ViewModels
         {
             // DisplayName becomes the window title when shown through Caliburn.Micro's window
             // manager.
-            base.DisplayName = "Risk Prediction Model";
+            DisplayName = "Risk Prediction Model";
         }
     }
 }

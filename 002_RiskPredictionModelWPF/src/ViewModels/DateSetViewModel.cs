@@ -731,12 +731,12 @@ namespace RiskPredictionModel.WPF.ViewModels {
         // The refresh starts only after SaveChanges has returned, so it runs against the values
         // just saved. It runs on a worker thread so the UI is not blocked.
         Task.Run(() => {
-          var s = new DataService();
+          var dataService = new DataService();
           // Subscribers get "Refreshing" before the work and "Refreshed" after it, both raised on
           // the UI thread. If RefreshMissingData throws, "Refreshed" is never published, and the
           // exception stays inside the unobserved task.
           _events.PublishOnUIThread("Refreshing");
-          s.RefreshMissingData();
+          dataService.RefreshMissingData();
           _events.PublishOnUIThread("Refreshed");
         });
         // The screen closes without waiting for the refresh, so the background work can still be

@@ -739,10 +739,10 @@ namespace RiskPredictionModel.WPF.ViewModels
                 };
                 // The Variables object is built on the worker thread, but the window has to be
                 // created and shown on the UI thread, so it is marshalled through Caliburn.Micro.
-                Caliburn.Micro.Execute.OnUIThread(new Action(() =>
+                Caliburn.Micro.Execute.OnUIThread(() =>
                     {
                         _windowManager.ShowWindow(new CalculationViewModel(_events, variables));
-                    })
+                    }
                 );
             });
         }
